@@ -1,0 +1,36 @@
+using Openlabs.Mgcxm;
+using Openlabs.Mgcxm.Internal;
+using SolneZo.Cloud.Json;
+using SolneZo.Core;
+
+namespace SolneZo.Cloud
+{
+	/// <summary>
+	/// Sends HTTP requests with an Authorization header holding the raw token, or the literal
+	/// "None" when no token is set.
+	/// </summary>
+	public static class CloudHttpApi
+	{
+		public static void SendGet(string uri, OnResponseCallback onResponse, StringStringDictionary query = null)
+		{
+			httpClient.Get(uri, onResponse, query, new StringStringDictionary()
+			{
+				{ "Authorization", string.IsNullOrEmpty(_accessToken) ? "None" : _accessToken }
+			});
+		}
+
+		public static void SendPost<T>(string uri, T postData, OnResponseCallback onResponse, StringStringDictionary query = null) where T : class
+		{
+			httpClient.Post(uri, postData, onResponse, query, new StringStringDictionary()
+			{
+				{ "Authorization", string.IsNullOrEmpty(_accessToken) ? "None" : _accessToken }
+			});
+		}
+
+		/// <summary>
+		/// Nothing in this class assigns this field, so every request sends "None".
+		/// </summary>
+		private static string _accessToken;
+		private static IHttpClient httpClient = new HttpClient("https://cloudapi.service.example/");
+	}
+}

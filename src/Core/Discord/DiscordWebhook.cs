@@ -1,0 +1,19 @@
+using System.Runtime.Versioning;
+
+namespace SolneZo.Core.Discord {
+    /// <summary>
+    /// Holds one HTTP client built from the webhook URL given at construction.
+    /// </summary>
+    public struct DiscordWebhook {
+        
+        private HttpClient _httpClient;
+
+        public DiscordWebhook(string url) {
+            _httpClient = new HttpClient(url);
+        }
+
+
+        public void Send(string message) {
+        }
+    } // struct DiscordWebhook
+} // namespace SolneZo.Core.Discord

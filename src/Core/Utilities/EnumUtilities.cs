@@ -1,0 +1,25 @@
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace SolneZo.Core.Utilities
+{
+    public static class EnumUtilities
+    {
+        /// <summary>
+        /// Finds the named enum member and returns its attribute of type TAttribute.
+        /// </summary>
+        public static TAttribute GetCustomAttribute<TAttribute>(Type enumType, string valueName)
+            where TAttribute : Attribute
+        {
+            var memberInfo = enumType.GetMember(valueName);
+            var obj = memberInfo.FirstOrDefault();
+            // An unknown member name leaves obj null, and this call then throws.
+            var attributeValue = obj.GetCustomAttribute<TAttribute>();
+            if (attributeValue != null) return attributeValue;
+            // CreateThrow always throws here, so the return below is never reached.
+            Error.CreateThrow(18, $"Cannot find attribute of '{typeof(TAttribute).Name}' on '{enumType.Name}.{valueName}'.");
+            return default;
+        }
+    }
+}
