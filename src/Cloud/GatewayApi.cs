@@ -2,7 +2,7 @@ using SolneZo.Core;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using WebsocketClient = WebSocketSharp.NetCore.WebSocket;
+using WebsocketClient = WebSocketSharp.WebSocket;
 
 namespace SolneZo.Cloud
 {
@@ -20,7 +20,7 @@ namespace SolneZo.Cloud
 
 		public static bool Handshaked => _helloAcked;
 		public static bool AccessTokenExists { get; private set; }
-		public static bool Connected => socketConnection != null ? socketConnection.ReadyState == WebSocketSharp.NetCore.WebSocketState.Open : false;
+		public static bool Connected => socketConnection != null ? socketConnection.ReadyState == WebSocketSharp.WebSocketState.Open : false;
 		public static string AccessToken {
 			get => _accessToken;
 			// Setting the token runs every registered callback, and does so again each time a new
@@ -107,7 +107,7 @@ namespace SolneZo.Cloud
 
 		private static long connectTime;
 
-		private static void SocketConnection_OnClose(object sender, WebSocketSharp.NetCore.CloseEventArgs e)
+		private static void SocketConnection_OnClose(object sender, WebSocketSharp.CloseEventArgs e)
 		{
 			if (!actualDisconnect)
 			{
@@ -116,7 +116,7 @@ namespace SolneZo.Cloud
 				// progress, this only clears the flag after 5 seconds and does not retry.
 				Task.Factory.StartNew(async () =>
 				{
-					if (socketConnection.ReadyState == WebSocketSharp.NetCore.WebSocketState.Closed &&
+					if (socketConnection.ReadyState == WebSocketSharp.WebSocketState.Closed &&
 						!tryingToConnect)
 					{
 						socketConnection.Connect();
@@ -142,8 +142,8 @@ namespace SolneZo.Cloud
 			// the first message to arrive is never delivered.
 			if (onMessage != null)
 			{
-				EventHandler<WebSocketSharp.NetCore.MessageEventArgs> handler = null;
-				handler = delegate (object sender, WebSocketSharp.NetCore.MessageEventArgs args)
+				EventHandler<WebSocketSharp.MessageEventArgs> handler = null;
+				handler = delegate (object sender, WebSocketSharp.MessageEventArgs args)
 				{
 					socketConnection.OnMessage -= handler;
 					var decodedMessage = Newtonsoft.Json.JsonConvert.DeserializeObject<GatewayMessage>(args.Data);

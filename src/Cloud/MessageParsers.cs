@@ -1,5 +1,5 @@
 using Newtonsoft.Json;
-using Sylaria.Mgcxm.Internal;
+using Openlabs.Mgcxm.Internal;
 using System;
 
 namespace SolneZo.Cloud {

@@ -3,6 +3,12 @@ using SolneZo.Core.Async;
 
 namespace SolneZo.Core
 {
+    public interface IRunnable
+    {
+        UUID Id { get; }
+        void Run();
+    }
+
     /// <summary>
     /// Each instance gets its id when it is constructed.
     /// </summary>

@@ -61,7 +61,7 @@ namespace SolneZo.Core
         /// <summary>
         /// Hashes the current tick count, so two calls within the same tick produce the same id.
         /// </summary>
-        public static UUID CreateUnique() => UUID.Create(Openlabs.Mgcxm.Common.Hashing.MD5(DateTime.Now.Ticks.ToString()));
+        public static UUID CreateUnique() => UUID.Create(SolneZo.Core.Crypto.StringHash.MD5Hash(DateTime.Now.Ticks.ToString()));
 
         /// <summary>
         /// This performs the actual copy of the UUID.

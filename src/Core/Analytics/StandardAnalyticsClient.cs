@@ -1,5 +1,3 @@
-using SolneZo.Cloud.Auth;
-
 namespace SolneZo.Core.Analytics {
     /// <summary>
     /// Posts every event to /client/event with the device system id, source, name, data and hint.

@@ -1,5 +1,5 @@
 using System.IO.Pipes;
-using Sylaria.Mgcxm.Internal;
+using Openlabs.Mgcxm.Internal;
 using SolneZo.Core.Utilities;
 using Thread = System.Threading.Thread;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Threading.Tasks;
 using SolneZo.Core.Utilities;
-using Sylaria.Mgcxm.Internal;
+using Openlabs.Mgcxm.Internal;
 
 namespace SolneZo.Core.Async {
     /// <summary>

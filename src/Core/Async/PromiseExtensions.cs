@@ -1,5 +1,5 @@
-using Sylaria.Mgcxm.Internal;
-using Sylaria.Mgcxm.Net;
+using Openlabs.Mgcxm.Internal;
+using Openlabs.Mgcxm.Net;
 
 namespace SolneZo.Core.Async {
     public static class PromiseExtensions {

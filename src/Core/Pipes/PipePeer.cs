@@ -1,7 +1,7 @@
 using System.IO.Pipes;
 using System.Runtime.InteropServices;
 using SolneZo.Core.Utilities;
-using Sylaria.Mgcxm.Internal;
+using Openlabs.Mgcxm.Internal;
 
 namespace SolneZo.Core.Pipes {
     /// <summary>

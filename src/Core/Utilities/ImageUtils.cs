@@ -36,7 +36,7 @@ namespace SolneZo.Core.Utilities
                             (imageClone.Height - size) / 2,
                             size, size);
                         
-                        Logger.Warning($"Cropping image: ({image.Bounds.X}, {image.Bounds.Y}: {imageFile.Width}x{imageFile.Height}) --> ({cropRectangle.X}, {cropRectangle.Y}: {cropRectangle.Width}x{cropRectangle.Height})");
+                        Logger.Warning($"Cropping image: ({image.Bounds().X}, {image.Bounds().Y}: {imageFile.Width}x{imageFile.Height}) --> ({cropRectangle.X}, {cropRectangle.Y}: {cropRectangle.Width}x{cropRectangle.Height})");
                         imageClone.Mutate(x => x.Crop(cropRectangle));
                     }
 
@@ -65,7 +65,7 @@ namespace SolneZo.Core.Utilities
             {
                 try
                 {
-                    Logger.Warning($"Cropping image: ({image.Bounds.X}, {image.Bounds.Y}: {imageFile.Width}x{imageFile.Height}) --> ({x}, {y}: {width}x{height})");
+                    Logger.Warning($"Cropping image: ({image.Bounds().X}, {image.Bounds().Y}: {imageFile.Width}x{imageFile.Height}) --> ({x}, {y}: {width}x{height})");
                     var imageClone = image.Clone(i => i
                             .Resize(width, height).Crop(new Rectangle(x, y, width, height)));
                     imageClone.Save(output, imageFile.Extension == "png" ? (IImageEncoder) (new PngEncoder()) : (IImageEncoder) (new JpegEncoder()));

@@ -1,0 +1,6 @@
+namespace SolneZo.Cloud.Json
+{
+	public enum OpenlabGiftRarity { }
+
+	public enum OpenlabGameSessionJoinResult { }
+}

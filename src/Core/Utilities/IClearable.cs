@@ -1,0 +1,7 @@
+namespace SolneZo.Core.Utilities
+{
+    public interface IClearable
+    {
+        void Clear();
+    }
+}

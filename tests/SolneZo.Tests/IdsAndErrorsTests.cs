@@ -1,0 +1,55 @@
+using SolneZo.Core;
+using SolneZo.Core.Crypto;
+
+namespace SolneZo.Tests {
+    public class IdsAndErrorsTests {
+        [Fact]
+        public void UUID_CreatesUniqueIdsWithTheirGuidForm() {
+            var id = UUID.CreateUnique();
+            Assert.Equal(32, id.UuidValue.Length);
+            Assert.Equal(id.UuidValue, id.GuidValue.ToString("N"));
+            Assert.True(id == (UUID) id.Clone());
+
+            var guid = Guid.NewGuid();
+            Assert.Equal(guid, UUID.Create(guid).GuidValue);
+            Assert.Equal(guid, UUID.Create(guid.ToString("N")).GuidValue);
+            // Equality compares the raw strings, so two forms of one Guid differ.
+            Assert.True(UUID.Create(guid) != UUID.Create(guid.ToString("N")));
+        }
+
+        [Fact]
+        public void UUID_UnparsableOrEmptyValuesGiveTheEmptyGuid() {
+            Assert.Equal(Guid.Empty, UUID.Create("not a guid").GuidValue);
+            Assert.Equal(Guid.Empty, UUID.Create("zzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzz").GuidValue);
+            Assert.True(UUID.Empty == new UUID());
+        }
+
+        [Fact]
+        public void Error_ThrowRaisesItsCodeAndMessage() {
+            var error = Error.Create(7, "Broken", "part");
+            var ex = Assert.Throws<SolneZoErrorException>(error.Throw);
+            Assert.Equal("(error code: 7) Broken, Detail = part", ex.Message);
+            Assert.Equal(error.ToString(), ex.Message);
+
+            ex = Assert.Throws<SolneZoErrorException>(() => Error.CreateThrow(9, "No detail"));
+            Assert.Equal("(error code: 9) No detail", ex.Message);
+        }
+
+        [Fact]
+        public void Error_EmptyAndSafeThrowRaiseNothing() {
+            Error.Empty.Throw();
+            Error.CreateSafeThrow(5, "Logged only");
+
+            var error = Error.Create(5, "Real");
+            Assert.True(error != Error.Empty);
+            Assert.False(error == Error.Empty);
+        }
+
+        [Fact]
+        public void Hashes_GiveTheMD5OfTheirInput() {
+            var bytes = System.Text.Encoding.UTF8.GetBytes("abc");
+            Assert.Equal("kAFQmDzST7DWlj99KOF/cg==", FileHash.CreateHash(bytes));
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", "abc".MD5Hash());
+        }
+    }
+}
