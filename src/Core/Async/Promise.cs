@@ -192,7 +192,7 @@ namespace SolneZo.Core.Async {
 
         IPromise IPromise.Then(ThenAction action) {
             if (IsCompleted && HasSucceeded)
-                ActionUtils.SafelyInvoke(action, _result);
+                ActionUtils.SafelyInvoke(action);
             else
                 _actionList.AddThen(_ => action());
 
