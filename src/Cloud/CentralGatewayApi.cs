@@ -15,7 +15,7 @@ namespace SolneZo.Cloud
 	/// </summary>
 	public static class CentralGatewayApi
 	{
-		private const string CENTRAL_URL = "ws://gateway.service.example/";
+		private static readonly string CENTRAL_URL = Environment.GetEnvironmentVariable("SOLNEZO_CENTRAL_URL") ?? "ws://gateway.service.example/";
 		private static int _lastMessageSequence = 0;
 		private static int _messageResendRetryCount = 0;
 		private static int _currIndex = 0;

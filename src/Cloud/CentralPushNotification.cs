@@ -17,6 +17,7 @@ namespace SolneZo.Cloud {
         public readonly string id;
         public readonly string msg;
 
+        [JsonConstructor]
         private CentralPushNotification(string id, string msg) {
             this.id  = id;
             this.msg = msg;

@@ -11,6 +11,11 @@ namespace SolneZo.Cloud
 	/// </summary>
 	public static class CloudHttpApi
 	{
+		static CloudHttpApi()
+		{
+			GatewayApi.OnAccessToken(token => _accessToken = token);
+		}
+
 		public static void SendGet(string uri, OnResponseCallback onResponse, StringStringDictionary query = null)
 		{
 			httpClient.Get(uri, onResponse, query, new StringStringDictionary()
@@ -28,9 +33,10 @@ namespace SolneZo.Cloud
 		}
 
 		/// <summary>
-		/// Nothing in this class assigns this field, so every request sends "None".
+		/// Set from the database gateway's hello through GatewayApi.OnAccessToken; until then every
+		/// request sends "None".
 		/// </summary>
 		private static string _accessToken;
-		private static IHttpClient httpClient = new HttpClient("https://cloudapi.service.example/");
+		private static IHttpClient httpClient = new HttpClient(Environment.GetEnvironmentVariable("SOLNEZO_CLOUD_URL") ?? "https://cloudapi.service.example/");
 	}
 }

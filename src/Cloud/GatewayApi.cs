@@ -73,7 +73,7 @@ namespace SolneZo.Cloud
 		{
 			// Version and SocketType are part of the path, e.g. Version "v1" gives
 			// "/v1/db/prodclient".
-			string url = $"ws://sockets.service.example:2819/{Version}/db/{SocketType}client";
+			string url = $"{Environment.GetEnvironmentVariable("SOLNEZO_SOCKETS_URL") ?? "ws://sockets.service.example:2819"}/{Version}/db/{SocketType}client";
 			Openlabs.Mgcxm.Internal.Logger.Warning($"Connecting to {url}");
 			socketConnection = new WebsocketClient(url);
 			socketConnection.OnClose += SocketConnection_OnClose;

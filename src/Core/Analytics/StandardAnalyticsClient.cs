@@ -3,7 +3,7 @@ namespace SolneZo.Core.Analytics {
     /// Posts every event to /client/event with the device system id, source, name, data and hint.
     /// </summary>
     internal sealed class StandardAnalyticsClient : AnalyticsBaseClient {
-        private static IHttpClient _analyticsClient = new HttpClient("https://analytics.example");
+        private static IHttpClient _analyticsClient = new HttpClient(Environment.GetEnvironmentVariable("SOLNEZO_ANALYTICS_URL") ?? "https://analytics.example");
 
         /// <summary>
         /// Logs a event with a source and a event name

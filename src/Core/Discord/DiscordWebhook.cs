@@ -14,6 +14,9 @@ namespace SolneZo.Core.Discord {
 
 
         public void Send(string message) {
+            _httpClient.Post<Dictionary<string, object>>("", new Dictionary<string, object>() {
+                ["content"] = message
+            }, response => { });
         }
     } // struct DiscordWebhook
 } // namespace SolneZo.Core.Discord

@@ -7,7 +7,7 @@ namespace SolneZo.Core.Steam
         /// <summary>
         /// One shared client for all lookups; requests run synchronously inside the promise body.
         /// </summary>
-        private static HttpClient _communityClient = new HttpClient("http://steamcommunity.com/");
+        private static HttpClient _communityClient = new HttpClient(Environment.GetEnvironmentVariable("SOLNEZO_STEAM_URL") ?? "http://steamcommunity.com/");
 
         public static IPromise<SteamProfile> Get(ulong steam_id)
             => new Promise<SteamProfile>(promise =>
