@@ -54,8 +54,7 @@ namespace SolneZo.Core.Utilities
         }
         
         /// <summary>
-        /// Resizes to width x height first and then crops at (x, y), so any nonzero x or y pushes
-        /// the rectangle past the resized bounds.
+        /// Crops the width x height region at (x, y); a region past the image's bounds throws.
         /// </summary>
         public static byte[] ImageSharpCrop(ImageFileAsset imageFile, int x, int y, int width, int height)
         {
@@ -67,7 +66,7 @@ namespace SolneZo.Core.Utilities
                 {
                     Logger.Warning($"Cropping image: ({image.Bounds().X}, {image.Bounds().Y}: {imageFile.Width}x{imageFile.Height}) --> ({x}, {y}: {width}x{height})");
                     var imageClone = image.Clone(i => i
-                            .Resize(width, height).Crop(new Rectangle(x, y, width, height)));
+                            .Crop(new Rectangle(x, y, width, height)));
                     imageClone.Save(output, imageFile.Extension == "png" ? (IImageEncoder) (new PngEncoder()) : (IImageEncoder) (new JpegEncoder()));
                     return output.ToArray();
                 }
@@ -81,10 +80,10 @@ namespace SolneZo.Core.Utilities
         
         public static byte[] CropImage(ImageFileAsset imageFile, int width, int height)
         {
-            // Builds Windows-style paths under the working directory, so it relies on that
-            // separator and on the file already existing.
-            string SavedImagePath = $"{Environment.CurrentDirectory}\\assets\\images\\" + imageFile.FileName;
-            string CropedImagePath = $"{Environment.CurrentDirectory}\\assets\\images\\temp_{width}x{height}_" + imageFile.FileName;
+            // Builds paths under the working directory's assets/images, so it relies on the file
+            // already existing there.
+            string SavedImagePath = $"{Environment.CurrentDirectory}/assets/images/" + imageFile.FileName;
+            string CropedImagePath = $"{Environment.CurrentDirectory}/assets/images/temp_{width}x{height}_" + imageFile.FileName;
             System.Drawing.Image imgPhoto = System.Drawing.Image.FromFile(SavedImagePath);
             var bmPhoto = new System.Drawing.Bitmap(width, height);
             System.Drawing.Graphics grPhoto = System.Drawing.Graphics.FromImage(bmPhoto);
@@ -131,7 +130,7 @@ namespace SolneZo.Core.Utilities
 
         /// <summary>
         /// Reads with x outer and y inner, which is not the order ResizeImageByte wrote. A round
-        /// trip transposes the layout unless w equals h.
+        /// trip transposes the layout, square or not.
         /// </summary>
         public static byte[] ResizeImageArrayToBytes(byte[,] input)
         {
