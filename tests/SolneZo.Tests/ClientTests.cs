@@ -14,17 +14,19 @@ namespace SolneZo.Tests {
     /// </summary>
     public class ClientTests {
         private static readonly TimeSpan Limit = TimeSpan.FromSeconds(30);
-        private static readonly string   Url   = StartServers();
+        private static readonly string   Url;
 
-        private static string StartServers() {
+        /// <summary>
+        /// A static constructor, so the settings are in place before the first test starts.
+        /// </summary>
+        static ClientTests() {
             var port = PromiseTests.FreePort();
             StandInServers.Start(port);
-            var url = $"http://127.0.0.1:{port}";
+            Url = $"http://127.0.0.1:{port}";
             foreach (var name in new[] { "SOLNEZO_STEAM_URL", "SOLNEZO_ANALYTICS_URL", "SOLNEZO_CLOUD_URL" })
-                Environment.SetEnvironmentVariable(name, url);
+                Environment.SetEnvironmentVariable(name, Url);
             Environment.SetEnvironmentVariable("SOLNEZO_CENTRAL_URL", $"ws://127.0.0.1:{port}/");
             Environment.SetEnvironmentVariable("SOLNEZO_SOCKETS_URL", $"ws://127.0.0.1:{port}");
-            return url;
         }
 
         private sealed class Score : IAnalyticsSerializable {
