@@ -19,9 +19,8 @@ namespace SolneZo.Servers {
 
         public static void Main(string[] args) {
             var server = Start(int.Parse(args[0]));
-            Print($"Stand-in servers on http://127.0.0.1:{server.Port}, press Enter to stop.");
-            Console.ReadLine();
-            server.Stop();
+            Print($"Stand-in servers on http://127.0.0.1:{server.Port}, Ctrl+C stops them.");
+            Thread.Sleep(Timeout.Infinite);
         }
 
         public static HttpServer Start(int port) {
