@@ -65,8 +65,7 @@ namespace SolneZo.Tests {
         public void ByteGrids_KeepTheirBytesInPlace() {
             var grid = ImageUtils.ResizeImageByte(new byte[] { 1, 2, 3, 4, 5, 6 }, 3, 2);
             Assert.Equal((2, 6), (grid[1, 0], grid[2, 1]));
-            // Read back x by x, so a grid that is not square comes out column by column.
-            Assert.Equal(new byte[] { 1, 4, 2, 5, 3, 6 }, ImageUtils.ResizeImageArrayToBytes(grid));
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6 }, ImageUtils.ResizeImageArrayToBytes(grid));
 
             Assert.Throws<IndexOutOfRangeException>(() => ImageUtils.ResizeImageByte(new byte[] { 1, 2 }, 2, 2));
         }

@@ -129,17 +129,17 @@ namespace SolneZo.Core.Utilities
         }
 
         /// <summary>
-        /// Reads with x outer and y inner, which is not the order ResizeImageByte wrote. A round
-        /// trip transposes the layout, square or not.
+        /// Reads a [w,h] grid back into a flat row-major buffer, y outer and x inner, the order
+        /// ResizeImageByte wrote, so a round trip gives the data back.
         /// </summary>
         public static byte[] ResizeImageArrayToBytes(byte[,] input)
         {
             int everythingCount = input.Length;
             var result = new byte[everythingCount];
             int position = 0;
-            for (int x = 0; x <= input.GetUpperBound(0); x++)
+            for (int y = 0; y <= input.GetUpperBound(1); y++)
             {
-                for (int y = 0; y <= input.GetUpperBound(1); y++)
+                for (int x = 0; x <= input.GetUpperBound(0); x++)
                 {
                     result[position++] = input[x, y];
                 }
