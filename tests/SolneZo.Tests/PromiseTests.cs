@@ -58,6 +58,29 @@ namespace SolneZo.Tests {
         }
 
         [Fact]
+        public void Promise_CallbacksAddedWhileItSettlesRun() {
+            // The first callback keeps the pool thread inside Resolve, then Reject, while the test
+            // adds a second one.
+            var gate = new ManualResetEventSlim();
+            var settling = new ManualResetEventSlim();
+            var ran = new CountdownEvent(2);
+            IPromise resolved = new Promise(p => { gate.Wait(); p.Resolve(); });
+            resolved.Then(() => { settling.Set(); Thread.Sleep(300); });
+            gate.Set();
+            Assert.True(settling.Wait(Limit));
+            resolved.Then(() => ran.Signal());
+
+            gate.Reset();
+            settling.Reset();
+            IPromise<int> rejected = new Promise<int>(p => { gate.Wait(); p.Reject(Error.Create(3, "No")); });
+            rejected.Catch(_ => { settling.Set(); Thread.Sleep(300); });
+            gate.Set();
+            Assert.True(settling.Wait(Limit));
+            rejected.Catch(_ => ran.Signal());
+            Assert.True(ran.Wait(Limit), $"{ran.CurrentCount} callbacks never ran");
+        }
+
+        [Fact]
         public void Promise_SettlingTwiceIsRefused() {
             var promise = Settled(new Promise(p => p.Resolve()));
             var ex = Assert.Throws<SolneZoErrorException>(promise.Resolve);

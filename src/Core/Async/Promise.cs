@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using SolneZo.Core.Utilities;
 using Openlabs.Mgcxm.Internal;
@@ -8,6 +9,8 @@ namespace SolneZo.Core.Async {
     /// <summary>
     /// Callback-based task. The action runs on a thread-pool task and settles the promise through
     /// Resolve or Reject. MoveNext lets enumerator-driven loops poll until it settles.
+    /// Settling and adding callbacks lock the promise, so a callback added meanwhile is stored
+    /// before the stored callbacks run, or runs at once after.
     /// </summary>
     public class Promise : IPromise, IEnumerator, IResolvableRejectablePromise, IResolveablePromise, IRejectablePromise {
         public UUID   PromiseId { get; }
@@ -43,6 +46,7 @@ namespace SolneZo.Core.Async {
         }
 
         
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Resolve() {
             // Both checks require IsCompleted, which becomes true only after the callbacks have
             // run.
@@ -56,6 +60,7 @@ namespace SolneZo.Core.Async {
             State        = PromiseState.STOPPED;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Reject(Error error) {
             if (IsCompleted && HasSucceeded) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot reject an already resolved Promise!");
             if (IsCompleted && HasError) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot reject an already rejected Promise!");
@@ -67,6 +72,7 @@ namespace SolneZo.Core.Async {
         }
 
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise IPromise.Then(ThenAction action) {
             // Once resolved, a new callback is invoked at once rather than stored, since stored
             // callbacks are called only when the promise settles.
@@ -78,6 +84,7 @@ namespace SolneZo.Core.Async {
             return this;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise IPromise.Catch(CatchAction action) {
             if (IsCompleted && HasError)
                 ActionUtils.SafelyInvoke(action, _error);
@@ -87,6 +94,7 @@ namespace SolneZo.Core.Async {
             return this;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise IPromise.Finally(FinallyAction action) {
             // Finally callbacks run immediately on any completed promise, whether it succeeded or
             // failed.
@@ -139,6 +147,7 @@ namespace SolneZo.Core.Async {
         }
 
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Resolve(T item) {
             if (IsCompleted && HasError) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot resolve an already rejected Promise!");
             if (IsCompleted && HasSucceeded) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot resolve an already resolved Promise!");
@@ -151,6 +160,7 @@ namespace SolneZo.Core.Async {
             State        = PromiseState.STOPPED;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Reject(Error error) {
             if (IsCompleted && HasSucceeded) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot reject an already resolved Promise!");
             if (IsCompleted && HasError) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot reject an already rejected Promise!");
@@ -162,6 +172,7 @@ namespace SolneZo.Core.Async {
         }
 
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise<T> IPromise<T>.Then(ThenAction<T> action) {
             if (IsCompleted && HasSucceeded)
                 ActionUtils.SafelyInvoke(action, _result);
@@ -171,6 +182,7 @@ namespace SolneZo.Core.Async {
             return this;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise<T> IPromise<T>.Catch(CatchAction action) {
             if (IsCompleted && HasError)
                 ActionUtils.SafelyInvoke(action, _error);
@@ -180,6 +192,7 @@ namespace SolneZo.Core.Async {
             return this;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise<T> IPromise<T>.Finally(FinallyAction action) {
             if (IsCompleted)
                 ActionUtils.SafelyInvoke(action);
@@ -190,6 +203,7 @@ namespace SolneZo.Core.Async {
         }
 
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise IPromise.Then(ThenAction action) {
             if (IsCompleted && HasSucceeded)
                 ActionUtils.SafelyInvoke(action);
@@ -199,6 +213,7 @@ namespace SolneZo.Core.Async {
             return this;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise IPromise.Catch(CatchAction action) {
             if (IsCompleted && HasError)
                 ActionUtils.SafelyInvoke(action, _error);
@@ -208,6 +223,7 @@ namespace SolneZo.Core.Async {
             return this;
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         IPromise IPromise.Finally(FinallyAction action) {
             if (IsCompleted)
                 ActionUtils.SafelyInvoke(action);
