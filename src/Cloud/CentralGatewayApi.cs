@@ -46,11 +46,22 @@ namespace SolneZo.Cloud
 
 		public static async Task<bool> ConnectAsync(string gameVersion, string appVersion)
 		{
-			// A fresh socket is created on every call, including reconnects, so handlers are
-			// attached to the new instance only.
-			_socketConnection = new WebSocketSharp.WebSocket(CENTRAL_URL);
-			_socketConnection.OnMessage += SocketConnection_OnMessage;
-			_socketConnection.OnClose += SocketConnection_OnClose;
+			// A fresh socket is created on every call, including reconnects, one call at a time;
+			// the previous one is closed first, with its handlers detached, and the last close is
+			// forgotten.
+			lock (_messageQueue)
+			{
+				if (_socketConnection != null)
+				{
+					_socketConnection.OnMessage -= SocketConnection_OnMessage;
+					_socketConnection.OnClose -= SocketConnection_OnClose;
+					_socketConnection.Close();
+				}
+				_socketConnection = new WebSocketSharp.WebSocket(CENTRAL_URL);
+				_socketConnection.OnMessage += SocketConnection_OnMessage;
+				_socketConnection.OnClose += SocketConnection_OnClose;
+				Disconnected = false;
+			}
 			_appVersion = appVersion;
 			_gameVersion = gameVersion;
 			_socketConnection.Connect();
@@ -89,7 +100,7 @@ namespace SolneZo.Cloud
 			{
 				Logger.Warning($"Connected to {Version}.");
 				// The heartbeat loop is not awaited, so ConnectAsync returns while it keeps
-				// running in the background.
+				// running in the background until this socket is no longer open.
 				Task.Run(async () => 
 				{ 
 					await UpdateSession(_heartbeatInterval);
@@ -103,8 +114,9 @@ namespace SolneZo.Cloud
 			// Heartbeats go out at half the server interval, e.g. 41250 ms gives a heartbeat every
 			// 20625 ms. A zero interval makes the loop send without any delay.
 			int delayMs = (int)(heartbeatIntervalMs / 2);
+			var socket = _socketConnection;
 			await Task.Delay(delayMs);
-			while (true)
+			while (socket.ReadyState == WebSocketSharp.WebSocketState.Open)
 			{
 				Logger.Debug("[Heartbeat] ---> Sent heartbeat request");
 				// This call is not awaited, so the loop keeps its pace even when an
@@ -137,7 +149,11 @@ namespace SolneZo.Cloud
 			CentralGatewayMessage message = Newtonsoft.Json.JsonConvert.DeserializeObject<CentralGatewayMessage>(e.Data);
 			if (_messageQueue.Count > 0)
 			{
-				foreach (var optionReq in _messageQueue)
+				// Senders add to the queue from other threads, so it is read and changed under its lock.
+				WaitForMessageOptions[] pending;
+				lock (_messageQueue)
+					pending = _messageQueue.ToArray();
+				foreach (var optionReq in pending)
 				{
 					if (optionReq.sentMessage.sequence == message.sequence)
 					{
@@ -157,8 +173,9 @@ namespace SolneZo.Cloud
 				{
 					// Entries are never removed from _messagesToDelete, so later cycles try to
 					// remove them again; Remove just returns false when an entry is already gone.
-					foreach (var toDelete in _messagesToDelete)
-						_messageQueue.Remove(toDelete);
+					lock (_messageQueue)
+						foreach (var toDelete in _messagesToDelete)
+							_messageQueue.Remove(toDelete);
 				}
 				catch (InvalidOperationException) { } // just wait for a next cycle
 			}
@@ -212,23 +229,28 @@ namespace SolneZo.Cloud
 		{
 			try
 			{
-				CentralGatewayMessage message = new()
+				// One send at a time, so each message gets its own sequence.
+				lock (_messageQueue)
 				{
-					opCode = code,
-					data = data,
-					sequence = _lastMessageSequence
-				};
-				onMessageOptions?.SetSentMsg(message);
-				if (onMessageOptions != null)
-				{
-					onMessageOptions.SetForIndex(_currIndex);
-					_messageQueue.Add(onMessageOptions);
+					CentralGatewayMessage message = new()
+					{
+						opCode = code,
+						data = data,
+						sequence = _lastMessageSequence
+					};
+					onMessageOptions?.SetSentMsg(message);
+					if (onMessageOptions != null)
+					{
+						onMessageOptions.SetForIndex(_currIndex);
+						_messageQueue.Add(onMessageOptions);
+					}
+					_socketConnection.Send(Newtonsoft.Json.JsonConvert.SerializeObject(message));
+					_lastMessageSequence++;
 				}
-				_socketConnection.Send(Newtonsoft.Json.JsonConvert.SerializeObject(message));
-				_lastMessageSequence++;
 
+				// A reply is waited for 4.5 seconds at most.
 				if (onMessageOptions != null)
-					await TaskEx.WaitUntil(() => !onMessageOptions.ShouldWait(), 4500, -1);
+					await TaskEx.WaitUntil(() => !onMessageOptions.ShouldWait(), 25, 4500);
 			}
 			catch (Exception e)
 			{

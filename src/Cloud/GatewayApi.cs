@@ -112,8 +112,8 @@ namespace SolneZo.Cloud
 			if (!actualDisconnect)
 			{
 				Openlabs.Mgcxm.Internal.Logger.Error("Disconnected from database! This was unexpected. Automatically connecting.");
-				// Only one reconnect check runs per close event. If a connect is already marked in
-				// progress, this only clears the flag after 5 seconds and does not retry.
+				// Only one reconnect check runs per close event. A reconnect that opens clears the
+				// flag; one that fails leaves it set, and a close after 5 seconds only clears it.
 				Task.Factory.StartNew(async () =>
 				{
 					if (socketConnection.ReadyState == WebSocketSharp.WebSocketState.Closed &&
@@ -121,7 +121,7 @@ namespace SolneZo.Cloud
 					{
 						socketConnection.Connect();
 						connectTime = DateTime.Now.Ticks;
-						tryingToConnect = true;
+						tryingToConnect = !Connected;
 					}
 					else if (tryingToConnect)
 					{
@@ -138,17 +138,18 @@ namespace SolneZo.Cloud
 
 		public static void SendMessage(GatewayMessage message, Action<GatewayMessage> onMessage = null)
 		{
-			// The handler removes itself on the first message of any kind, so a reply that is not
-			// the first message to arrive is never delivered.
+			// The handler removes itself on the first message with the same id, and lets others pass.
 			if (onMessage != null)
 			{
 				EventHandler<WebSocketSharp.MessageEventArgs> handler = null;
 				handler = delegate (object sender, WebSocketSharp.MessageEventArgs args)
 				{
-					socketConnection.OnMessage -= handler;
 					var decodedMessage = Newtonsoft.Json.JsonConvert.DeserializeObject<GatewayMessage>(args.Data);
 					if (decodedMessage.id == message.id)
+					{
+						socketConnection.OnMessage -= handler;
 						onMessage(decodedMessage);
+					}
 				};
 				socketConnection.OnMessage += handler;
 			}

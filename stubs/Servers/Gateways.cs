@@ -35,13 +35,17 @@ namespace SolneZo.Servers {
     }
 
     /// <summary>
-    /// The "hello" message is answered by a Hello whose data holds a fresh access token.
+    /// The "hello" message is answered by a Hello whose data holds a fresh access token; any other
+    /// message comes back as it is.
     /// </summary>
     internal sealed class DatabaseGateway : WebSocketBehavior {
         protected override void OnMessage(MessageEventArgs e) {
             var message = JsonConvert.DeserializeObject<GatewayMessage>(System.Text.Encoding.UTF8.GetString(e.RawData));
             StandInServers.Print($"database gateway: {message.id}");
-            if (message.id != "hello") return;
+            if (message.id != "hello") {
+                Send(JsonConvert.SerializeObject(message));
+                return;
+            }
 
             Send(JsonConvert.SerializeObject(new GatewayMessage {
                 id   = message.id,

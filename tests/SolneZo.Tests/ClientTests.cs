@@ -6,6 +6,7 @@ using SolneZo.Core.Async;
 using SolneZo.Core.Discord;
 using SolneZo.Core.Steam;
 using SolneZo.Servers;
+using WebSocketSharp.Server;
 
 namespace SolneZo.Tests {
     /// <summary>
@@ -15,19 +16,25 @@ namespace SolneZo.Tests {
     public class ClientTests {
         private static readonly TimeSpan Limit = TimeSpan.FromSeconds(30);
         private static readonly string   Url;
+        private static readonly HttpServer Server;
 
         /// <summary>
         /// A static constructor, so the settings are in place before the first test starts.
         /// </summary>
         static ClientTests() {
             var port = PromiseTests.FreePort();
-            StandInServers.Start(port);
+            Server = StandInServers.Start(port);
             Url = $"http://127.0.0.1:{port}";
             foreach (var name in new[] { "SOLNEZO_STEAM_URL", "SOLNEZO_ANALYTICS_URL", "SOLNEZO_CLOUD_URL" })
                 Environment.SetEnvironmentVariable(name, Url);
             Environment.SetEnvironmentVariable("SOLNEZO_CENTRAL_URL", $"ws://127.0.0.1:{port}/");
             Environment.SetEnvironmentVariable("SOLNEZO_SOCKETS_URL", $"ws://127.0.0.1:{port}");
         }
+
+        /// <summary>
+        /// The open connections to the stand-in's WebSocket service at the path.
+        /// </summary>
+        private static WebSocketSessionManager Sessions(string path) => Server.WebSocketServices[path].Sessions;
 
         private sealed class Score : IAnalyticsSerializable {
             public Dictionary<string, object> Serialize() => new() { ["points"] = 7 };
@@ -133,6 +140,26 @@ namespace SolneZo.Tests {
             Assert.Equal(32, (await token.Task.WaitAsync(Limit)).Length);
             Assert.Equal(GatewayApi.AccessToken, Authorization());
 
+            // A reply reaches its handler though another message comes first: a handler holds the
+            // messages back until both are sent.
+            var holding = new ManualResetEventSlim();
+            var gate    = new ManualResetEventSlim();
+            var reply   = new TaskCompletionSource<GatewayMessage>();
+            GatewayApi.SendMessage(new GatewayMessage { id = "hold" }, _ => { holding.Set(); gate.Wait(Limit); });
+            Assert.True(holding.Wait(Limit));
+            GatewayApi.SendMessage(new GatewayMessage { id = "first" });
+            GatewayApi.SendMessage(new GatewayMessage { id = "second" }, reply.SetResult);
+            gate.Set();
+            Assert.Equal("second", (await reply.Task.WaitAsync(Limit)).id);
+
+            // Each time the server drops the connection, the client connects again.
+            var sessions = Sessions($"/{StandInServers.DatabaseVersion}/db/prodclient");
+            for (var drop = 0; drop < 2; drop++) {
+                var dropped = sessions.ActiveIDs.Single();
+                sessions.CloseSession(dropped);
+                Assert.True(SpinWait.SpinUntil(() => sessions.ActiveIDs.Any(id => id != dropped), Limit), $"no reconnect after drop {drop + 1}");
+            }
+
             await GatewayApi.DisconnectAsync();
             Assert.True(SpinWait.SpinUntil(() => !GatewayApi.Connected, Limit));
         }
@@ -150,6 +177,24 @@ namespace SolneZo.Tests {
 
             Assert.Equal(CentralGatewayOpCode.HeartbeatAck, (await ack.Task.WaitAsync(Limit)).opCode);
             Assert.Contains("central gateway: Identify #0", StandInServers.Printed);
+
+            // A request that gets no reply stops waiting.
+            await CentralGatewayApi.SendMessage(CentralGatewayOpCode.Hello, null, new WaitForMessageOptions { opCode = CentralGatewayOpCode.Hello }).WaitAsync(Limit);
+
+            // Requests sent at once each get their own sequence.
+            var sent = Enumerable.Range(0, 4).Select(_ => new WaitForMessageOptions { opCode = CentralGatewayOpCode.HeartbeatAck, handler = _ => { } }).ToList();
+            var start = new Barrier(sent.Count);
+            await Task.WhenAll(sent.Select(options => Task.Factory.StartNew(() => { start.SignalAndWait(); return CentralGatewayApi.InternalSendMessage(CentralGatewayOpCode.Heartbeat, null, options); }, TaskCreationOptions.LongRunning).Unwrap()));
+            Assert.Equal(4, sent.Select(options => options.sentMessage.sequence).Distinct().Count());
+
+            // After the server drops the connection, sends start reconnects and a connect succeeds,
+            // leaving one connection open.
+            var sessions = Sessions("/");
+            sessions.CloseSession(sessions.ActiveIDs.Single());
+            Assert.True(SpinWait.SpinUntil(() => !CentralGatewayApi.Connected, Limit));
+            await Task.WhenAll(CentralGatewayApi.SendMessage(CentralGatewayOpCode.Heartbeat, null, null), CentralGatewayApi.SendMessage(CentralGatewayOpCode.Heartbeat, null, null));
+            Assert.True(await CentralGatewayApi.ConnectAsync("1.0", "2.0"));
+            Assert.True(SpinWait.SpinUntil(() => sessions.ActiveIDs.Count() == 1, Limit), $"{sessions.ActiveIDs.Count()} connections open");
         }
 
         [Fact]
