@@ -7,5 +7,6 @@ namespace SolneZo.Core
     {
         public const int PromiseAlreadyCompleted = 1;
         public const int Cancelled = 2;
+        public const int PromiseActionFailed = 4;
     }
 }

@@ -81,6 +81,29 @@ namespace SolneZo.Tests {
         }
 
         [Fact]
+        public void Promise_SettlesThoughTheActionOrACallbackThrows() {
+            // An action that throws before settling rejects the promise.
+            Error plain = Error.Empty, typed = Error.Empty;
+            ((IPromise) Settled(new Promise(_ => throw new InvalidOperationException("broken")))).Catch(e => plain = e);
+            ((IPromise<int>) Settled(new Promise<int>(_ => throw new InvalidOperationException("broken")))).Catch(e => typed = e);
+            Assert.Equal((ErrorType.PromiseActionFailed, "broken"), (plain.errorCode, plain.detail));
+            Assert.Equal(ErrorType.PromiseActionFailed, typed.errorCode);
+
+            // A then or catch callback that throws leaves the promise settled.
+            var gate = new ManualResetEventSlim();
+            var resolved = new Promise(p => { gate.Wait(); p.Resolve(); });
+            var resolvedOfT = new Promise<int>(p => { gate.Wait(); p.Resolve(1); });
+            var rejected = new Promise<int>(p => { gate.Wait(); p.Reject(Error.Create(5, "No")); });
+            ((IPromise) resolved).Then(() => throw new InvalidOperationException("then"));
+            ((IPromise<int>) resolvedOfT).Then(_ => throw new InvalidOperationException("then"));
+            ((IPromise<int>) rejected).Catch(_ => throw new InvalidOperationException("catch"));
+            gate.Set();
+            Assert.True(Settled(resolved).HasSucceeded);
+            Assert.True(Settled(resolvedOfT).HasSucceeded);
+            Assert.True(Settled(rejected).HasError);
+        }
+
+        [Fact]
         public void Promise_SettlingTwiceIsRefused() {
             var promise = Settled(new Promise(p => p.Resolve()));
             var ex = Assert.Throws<SolneZoErrorException>(promise.Resolve);

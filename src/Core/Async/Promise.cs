@@ -35,12 +35,13 @@ namespace SolneZo.Core.Async {
             _actionList = PromiseActionList.CreateDefault(PromiseId);
             State = PromiseState.RUNNING;
 
-            // Exceptions from the action are only logged. The promise stays RUNNING unless the
-            // action already settled it.
+            // An exception from the action is logged, and rejects the promise unless the action
+            // already settled it.
             Task.Run(() => {
                 try { action(this); }
                 catch (Exception ex) {
                     Logger.Exception("Failed to run Promise task", ex);
+                    if (!IsCompleted) Reject(Error.Create(ErrorType.PromiseActionFailed, "Failed to run Promise task", ex.Message));
                 }
             });
         }
@@ -54,10 +55,12 @@ namespace SolneZo.Core.Async {
             if (IsCompleted && HasSucceeded) Error.CreateThrow(ErrorType.PromiseAlreadyCompleted, "Cannot resolve an already resolved Promise!");
 
             // Callbacks run before HasSucceeded and State are set, so IsCompleted is still false
-            // inside them. If a callback throws, the state never becomes STOPPED.
-            _actionList.CallAllActions(Error.Empty);
-            HasSucceeded = true;
-            State        = PromiseState.STOPPED;
+            // inside them. If a callback throws, the promise is settled all the same.
+            try { _actionList.CallAllActions(Error.Empty); }
+            finally {
+                HasSucceeded = true;
+                State        = PromiseState.STOPPED;
+            }
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
@@ -67,8 +70,8 @@ namespace SolneZo.Core.Async {
             
             // _error is set first, so HasError is already true while catch callbacks run.
             _error = error;
-            _actionList.CallAllActions(error);
-            State = PromiseState.STOPPED;
+            try { _actionList.CallAllActions(error); }
+            finally { State = PromiseState.STOPPED; }
         }
 
 
@@ -142,6 +145,7 @@ namespace SolneZo.Core.Async {
                 try { action(this); }
                 catch (Exception ex) {
                     Logger.Exception("Failed to run Promise task", ex);
+                    if (!IsCompleted) Reject(Error.Create(ErrorType.PromiseActionFailed, "Failed to run Promise task", ex.Message));
                 }
             });
         }
@@ -155,9 +159,11 @@ namespace SolneZo.Core.Async {
             // The result is stored before the callbacks run, so Then calls made after completion
             // receive the same value.
             _result = item;
-            _actionList.CallAllActions(item, Error.Empty);
-            HasSucceeded = true;
-            State        = PromiseState.STOPPED;
+            try { _actionList.CallAllActions(item, Error.Empty); }
+            finally {
+                HasSucceeded = true;
+                State        = PromiseState.STOPPED;
+            }
         }
 
         [MethodImpl(MethodImplOptions.Synchronized)]
@@ -167,8 +173,8 @@ namespace SolneZo.Core.Async {
 
             _error = error;
             // default(T) is passed here, but then callbacks are skipped on error.
-            _actionList.CallAllActions(default, error);
-            State = PromiseState.STOPPED;
+            try { _actionList.CallAllActions(default, error); }
+            finally { State = PromiseState.STOPPED; }
         }
 
 
