@@ -43,14 +43,14 @@ public static class Device {
             // saved file. In C#, ^ binds looser than >>, so this is Sum ^ (10 >> r). The long
             // result can overflow and wrap.
             machineId = (StringUtils.GetSum(systemId) * (StringUtils.GetSum(systemId)^10 >> Random.Shared.Next(2,6)) + (StringUtils.GetSum(systemId.Substring(0, Random.Shared.Next(0, systemId.Length))) << 2)) * Random.Shared.Next(1, 25);
-            File.WriteAllText(Environment.CurrentDirectory + FILE_NAME, machineId.ToString());
+            File.WriteAllText(Environment.CurrentDirectory + FILE_NAME, Math.Abs(machineId).ToString());
         } catch {
             // Fallback when hashing or writing fails; the range gives 9,000,000 to 899,999,999.
             var id = Random.Shared.Next(9000000, 900000000); // Cheap and quick feasible machine unique ID
             machineId = id;
             File.WriteAllText(Environment.CurrentDirectory + FILE_NAME, id.ToString());
         }
-        // The abs value is returned but the raw, possibly negative, value is what was saved.
+        // The abs value is both saved and returned, so later calls read the same id.
         return Math.Abs(machineId);
     }
 

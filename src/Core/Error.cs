@@ -73,14 +73,14 @@ namespace SolneZo.Core
         }
 
         /// <summary>
-        /// A null operand makes the field access throw, and the catch turns that into false. Two
-        /// nulls also give false here.
+        /// Two nulls are equal. A single null operand makes the field access throw, and the catch
+        /// turns that into false.
         /// </summary>
         public static bool operator ==(Error x, Error y)
         {
             try
             {
-                if (ReferenceEquals(y, null) && ReferenceEquals(x, null)) return false;
+                if (ReferenceEquals(y, null) && ReferenceEquals(x, null)) return true;
                 if (x.empty && y.empty) return true;
                 if (x.empty && !y.empty) return false;
                 if (!x.empty && y.empty) return false;
@@ -93,14 +93,14 @@ namespace SolneZo.Core
         }
         
         /// <summary>
-        /// A null operand is caught and gives false here too, so x == null and x != null can both
-        /// be false.
+        /// The opposite of ==: two nulls give false, and a single null operand is caught and gives
+        /// true.
         /// </summary>
         public static bool operator !=(Error x, Error y)
         {
             try
             {
-                if (ReferenceEquals(y, null) && ReferenceEquals(x, null)) return true;
+                if (ReferenceEquals(y, null) && ReferenceEquals(x, null)) return false;
                 if (x.empty && y.empty) return false;
                 if (x.empty && !y.empty) return true;
                 if (!x.empty && y.empty) return true;
@@ -108,7 +108,7 @@ namespace SolneZo.Core
             }
             catch
             {
-                return false;
+                return true;
             }
         }
 

@@ -11,7 +11,7 @@ namespace SolneZo.Core
         /// </summary>
         public static string CreateHash(byte[] fileBytes)
         {
-            MD5 service = MD5.Create();
+            using MD5 service = MD5.Create();
             byte[] hashedBytes = service.ComputeHash(fileBytes);
             return Convert.ToBase64String(hashedBytes);
         }

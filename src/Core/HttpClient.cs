@@ -20,7 +20,7 @@ namespace SolneZo.Core
         /// </summary>
         public HttpClient(string baseAddress = "")
         {
-            _client = new RestClient(new RestClientOptions(baseAddress));
+            _client = new RestClient(string.IsNullOrEmpty(baseAddress) ? new RestClientOptions() : new RestClientOptions(baseAddress));
         }
 
         // Public Methods

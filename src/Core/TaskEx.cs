@@ -7,32 +7,35 @@ namespace SolneZo.Core
     {
         /// <summary>
         /// Polls the condition every frequency milliseconds. A timeout of -1 waits forever.
+        /// Gives false when the timeout came first.
         /// </summary>
-        public static async Task WaitWhile(Func<bool> condition, int frequency = 25, int timeout = -1)
+        public static async Task<bool> WaitWhile(Func<bool> condition, int frequency = 25, int timeout = -1)
         {
+            var timedOut = false;
             var waitTask = Task.Run(async () =>
             {
-                while (condition()) await Task.Delay(frequency);
+                while (!timedOut && condition()) await Task.Delay(frequency);
             });
 
-            // On timeout the method returns while the polling task keeps running in the
-            // background.
-            if (waitTask != await Task.WhenAny(waitTask, Task.Delay(timeout)))
-                return;
+            // On timeout the method returns, and the polling task stops at its next poll.
+            timedOut = waitTask != await Task.WhenAny(waitTask, Task.Delay(timeout));
+            return !timedOut;
         }
         
         /// <summary>
-        /// Polls until the condition becomes true. A timeout of -1 waits forever.
+        /// Polls until the condition becomes true. A timeout of -1 waits forever. Gives false when
+        /// the timeout came first.
         /// </summary>
-        public static async Task WaitUntil(Func<bool> condition, int frequency = 25, int timeout = -1)
+        public static async Task<bool> WaitUntil(Func<bool> condition, int frequency = 25, int timeout = -1)
         {
+            var timedOut = false;
             var waitTask = Task.Run(async () =>
             {
-                while (!condition()) await Task.Delay(frequency);
+                while (!timedOut && !condition()) await Task.Delay(frequency);
             });
 
-            if (waitTask != await Task.WhenAny(waitTask, Task.Delay(timeout)))
-                return;
+            timedOut = waitTask != await Task.WhenAny(waitTask, Task.Delay(timeout));
+            return !timedOut;
         }
     }
 }

@@ -59,9 +59,9 @@ namespace SolneZo.Core
         public static UUID Create(Guid value) => new UUID(value);
 
         /// <summary>
-        /// Hashes the current tick count, so two calls within the same tick produce the same id.
+        /// Hashes a new random Guid, so each call gives another id.
         /// </summary>
-        public static UUID CreateUnique() => UUID.Create(SolneZo.Core.Crypto.StringHash.MD5Hash(DateTime.Now.Ticks.ToString()));
+        public static UUID CreateUnique() => UUID.Create(SolneZo.Core.Crypto.StringHash.MD5Hash(Guid.NewGuid().ToString()));
 
         /// <summary>
         /// This performs the actual copy of the UUID.
@@ -75,9 +75,9 @@ namespace SolneZo.Core
         }
         
         /// <summary>
-        /// Compares only hash codes, so different uuids can be Equals while == is false.
+        /// Compares the raw strings, as == does.
         /// </summary>
-        public bool Equals(UUID other) => other.GetHashCode() == GetHashCode();
+        public bool Equals(UUID other) => other.UuidValue == UuidValue;
 
         public static explicit operator UUID(string str) => Create(str);
 
@@ -98,8 +98,8 @@ namespace SolneZo.Core
         
         public override int GetHashCode()
         {
-            int sum = _uuid.GetSum();
-            int hash = _uuid.GetHashCode();
+            int sum = UuidValue.GetSum();
+            int hash = UuidValue.GetHashCode();
             // Keeps few bits. For example, a hash of 0 and a sum of 0 give 2, so collisions are
             // common.
             return (hash << 2 ^ sum) >> 24 ^ 2;
@@ -121,8 +121,9 @@ namespace SolneZo.Core
         }
         
         /// <summary>
-        /// Gets a string value of the UUID
+        /// Gets a string value of the UUID; a default(UUID), such as an unset field, gives the
+        /// empty value.
         /// </summary>
-        public string UuidValue => _uuid;
+        public string UuidValue => _uuid ?? EMPTY_GUID;
     }
 }

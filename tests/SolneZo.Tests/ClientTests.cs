@@ -60,6 +60,10 @@ namespace SolneZo.Tests {
             Assert.Equal("/items/1", (string) echoes[2]["path"]);
             Assert.Equal("{\"name\":\"crate\"}", (string) echoes[2]["body"]);
             Assert.Equal("2", (string) echoes[3]["query"]["page"]);
+
+            // With no base address, each url is absolute.
+            new HttpClient().Get($"{Url}/absolute", keep);
+            Assert.Equal("/absolute", (string) echoes[4]["path"]);
         }
 
         [Fact]

@@ -41,6 +41,11 @@ namespace SolneZo.Tests {
             Assert.Equal(2.5f, speed.GetValue());
             Assert.Equal(1.5f, speed.DefaultValue);
             Assert.Contains(CVarRegistry.GetAllVariables(), variable => variable.Name == "test_speed" && variable.Type == CVarType.Float);
+
+            // A name that is too long throws, and the finalizer of the unfinished variable runs safely.
+            Assert.Throws<InvalidDataException>(() => new CVar<int>(new string('n', 31)));
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         private sealed class CountingThread : RunnableThread {

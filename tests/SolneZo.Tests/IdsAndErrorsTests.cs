@@ -15,6 +15,10 @@ namespace SolneZo.Tests {
             Assert.Equal(guid, UUID.Create(guid.ToString("N")).GuidValue);
             // Equality compares the raw strings, so two forms of one Guid differ.
             Assert.True(UUID.Create(guid) != UUID.Create(guid.ToString("N")));
+
+            // Two ids whose hash codes collide are still not equal.
+            var collision = Enumerable.Range(0, 300).Select(i => UUID.Create(i.ToString())).GroupBy(x => x.GetHashCode()).First(g => g.Count() > 1).ToList();
+            Assert.False(collision[0].Equals(collision[1]));
         }
 
         [Fact]
@@ -22,6 +26,8 @@ namespace SolneZo.Tests {
             Assert.Equal(Guid.Empty, UUID.Create("not a guid").GuidValue);
             Assert.Equal(Guid.Empty, UUID.Create("zzzzzzzzzzzzzzzzzzzzzzzzzzzzzzzz").GuidValue);
             Assert.True(UUID.Empty == new UUID());
+            // An unset UUID, such as a field's default, hashes and compares as the empty one.
+            Assert.Contains(default(UUID), new HashSet<UUID> { UUID.Empty });
         }
 
         [Fact]
@@ -43,6 +49,12 @@ namespace SolneZo.Tests {
             var error = Error.Create(5, "Real");
             Assert.True(error != Error.Empty);
             Assert.False(error == Error.Empty);
+
+            Error none = null;
+            Assert.True(error != null);
+            Assert.False(error == null);
+            Assert.True(none == null);
+            Assert.False(none != null);
         }
 
         [Fact]

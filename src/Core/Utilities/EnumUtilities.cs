@@ -14,8 +14,8 @@ namespace SolneZo.Core.Utilities
         {
             var memberInfo = enumType.GetMember(valueName);
             var obj = memberInfo.FirstOrDefault();
-            // An unknown member name leaves obj null, and this call then throws.
-            var attributeValue = obj.GetCustomAttribute<TAttribute>();
+            // An unknown member name leaves obj null, and falls through to the error below.
+            var attributeValue = obj?.GetCustomAttribute<TAttribute>();
             if (attributeValue != null) return attributeValue;
             // CreateThrow always throws here, so the return below is never reached.
             Error.CreateThrow(18, $"Cannot find attribute of '{typeof(TAttribute).Name}' on '{enumType.Name}.{valueName}'.");

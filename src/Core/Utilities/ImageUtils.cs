@@ -25,7 +25,7 @@ namespace SolneZo.Core.Utilities
                 try
                 {
                     // An empty Clone gives a working copy, so image itself is never mutated.
-                    var imageClone = image.Clone(x =>
+                    using var imageClone = image.Clone(x =>
                     {
                     });
 
@@ -65,7 +65,7 @@ namespace SolneZo.Core.Utilities
                 try
                 {
                     Logger.Warning($"Cropping image: ({image.Bounds().X}, {image.Bounds().Y}: {imageFile.Width}x{imageFile.Height}) --> ({x}, {y}: {width}x{height})");
-                    var imageClone = image.Clone(i => i
+                    using var imageClone = image.Clone(i => i
                             .Crop(new Rectangle(x, y, width, height)));
                     imageClone.Save(output, imageFile.Extension == "png" ? (IImageEncoder) (new PngEncoder()) : (IImageEncoder) (new JpegEncoder()));
                     return output.ToArray();
@@ -84,9 +84,9 @@ namespace SolneZo.Core.Utilities
             // already existing there.
             string SavedImagePath = $"{Environment.CurrentDirectory}/assets/images/" + imageFile.FileName;
             string CropedImagePath = $"{Environment.CurrentDirectory}/assets/images/temp_{width}x{height}_" + imageFile.FileName;
-            System.Drawing.Image imgPhoto = System.Drawing.Image.FromFile(SavedImagePath);
-            var bmPhoto = new System.Drawing.Bitmap(width, height);
-            System.Drawing.Graphics grPhoto = System.Drawing.Graphics.FromImage(bmPhoto);
+            using System.Drawing.Image imgPhoto = System.Drawing.Image.FromFile(SavedImagePath);
+            using var bmPhoto = new System.Drawing.Bitmap(width, height);
+            using System.Drawing.Graphics grPhoto = System.Drawing.Graphics.FromImage(bmPhoto);
             // Draws the photo at full size, shifted horizontally. For a width of 1000 the offset
             // is -(500 - 643) = 143.
             grPhoto.DrawImage(imgPhoto,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using Openlabs.Mgcxm.Internal;
 
 namespace SolneZo.Core.Variables
@@ -111,6 +112,7 @@ namespace SolneZo.Core.Variables
     {
         private static List<CVar> _allVariables = new List<CVar>();
         
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal static void RegisterVariable(CVar var)
         {
             // The check is by name, so the first variable registered under a name wins.
@@ -125,8 +127,10 @@ namespace SolneZo.Core.Variables
 
         /// <summary>
         /// The check is by name, but removal is by reference, so disposing a rejected duplicate
-        /// leaves the registered one in place.
+        /// leaves the registered one in place. Both lock the registry, since finalizers unregister
+        /// on their own thread.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         internal static void UnregisterVariable(CVar var)
         {
             if (!_allVariables.Any(x => x.Name == var.Name))
@@ -205,11 +209,11 @@ namespace SolneZo.Core.Variables
 
         /// <summary>
         /// The finalizer unregisters the variable, so it stays registered until the garbage
-        /// collector runs.
+        /// collector runs. A constructor that threw leaves nothing to unregister.
         /// </summary>
         ~CVar()
         {
-            _internalCVar.Dispose();
+            _internalCVar?.Dispose();
         }
 
         public void ForceUpdate(TValue value) => _internalCVar.ForceUpdate(value);
