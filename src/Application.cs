@@ -33,13 +33,16 @@ public static class Application {
     }
     
     /// <summary>
-    /// Starts a new elevated copy and then always quits this one with 0, even when the launch
-    /// failed or the platform is unsupported.
+    /// Starts a new elevated copy of the command that started this process, and then quits this
+    /// one with 0. When the launch fails or the platform is unsupported, it keeps running.
     /// </summary>
     public static void RestartAsAdministrator() {
+        // Through the dotnet host the app's dll stays the first argument; the app's own executable
+        // takes only the arguments after it.
+        string[] args = Environment.GetCommandLineArgs();
+        string[] arguments = Path.GetFileNameWithoutExtension(Environment.ProcessPath) == Path.GetFileNameWithoutExtension(args[0]) ? args[1..] : args;
         if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Windows)) {
-            ProcessStartInfo startInfo = new ProcessStartInfo {
-                FileName = Process.GetCurrentProcess().ProcessName,
+            ProcessStartInfo startInfo = new ProcessStartInfo(Environment.ProcessPath!, arguments) {
                 UseShellExecute = true,
                 Verb = "runas"
             };
@@ -48,24 +51,24 @@ public static class Application {
                 Process.Start(startInfo);
             } catch (Exception ex) {
                 Console.WriteLine("Error restarting as administrator: " + ex.Message);
+                return;
             }
             
         } else if (System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Linux) ||
             System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.OSX)) {
 
-            ProcessStartInfo startInfo = new ProcessStartInfo {
-                FileName = "sudo",
-                Arguments = Environment.GetCommandLineArgs()[0]
-            };
+            ProcessStartInfo startInfo = new ProcessStartInfo("sudo", arguments.Prepend(Environment.ProcessPath!));
 
             try {
                 Process.Start(startInfo);
             } catch (Exception ex) {
                 Console.WriteLine("Error restarting as administrator: " + ex.Message);
+                return;
             }
             
         } else {
             Console.WriteLine("Restarting as administrator is not supported on this platform.");
+            return;
         }
         
         Quit(0);

@@ -116,6 +116,33 @@ namespace SolneZo.Tests {
         }
 
         [Fact]
+        public void Application_RestartAsAdministratorRunsTheSameCommandOrKeepsRunning() {
+            // This assembly runs as a program, with a PATH that holds only a recording sudo, or none.
+            var bin      = Directory.CreateTempSubdirectory("solnezo-").FullName;
+            var sudo     = Path.Combine(bin, "sudo");
+            var recorded = Path.Combine(bin, "arguments");
+            var program  = typeof(Program).Assembly.Location;
+            string Run() {
+                var start = new ProcessStartInfo("dotnet", new[] { program, "restart", "two words" }) { RedirectStandardOutput = true };
+                start.Environment["PATH"] = bin;
+                using var process = Process.Start(start);
+                var output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+
+            Assert.Contains("still running", Run());
+
+            File.WriteAllText(sudo, $"#!/bin/sh\nprintf '%s\\n' \"$@\" > {recorded}\n");
+            File.SetUnixFileMode(sudo, UnixFileMode.UserRead | UnixFileMode.UserExecute);
+            Assert.DoesNotContain("still running", Run());
+            var arguments = File.ReadAllLines(recorded);
+            Assert.Equal("dotnet", Path.GetFileName(arguments[0]));
+            Assert.Equal(new[] { program, "restart", "two words" }, arguments[1..]);
+            Directory.Delete(bin, true);
+        }
+
+        [Fact]
         public void StringUtils_SumParseAndKeyValuePairs() {
             Assert.Equal(195, "ab".GetSum());
 
