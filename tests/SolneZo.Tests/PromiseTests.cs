@@ -89,18 +89,21 @@ namespace SolneZo.Tests {
             Assert.Equal((ErrorType.PromiseActionFailed, "broken"), (plain.errorCode, plain.detail));
             Assert.Equal(ErrorType.PromiseActionFailed, typed.errorCode);
 
-            // A then or catch callback that throws leaves the promise settled.
+            // A then or catch callback that throws leaves the promise settled, and its finally
+            // callbacks still run.
+            var finallies = 0;
             var gate = new ManualResetEventSlim();
             var resolved = new Promise(p => { gate.Wait(); p.Resolve(); });
             var resolvedOfT = new Promise<int>(p => { gate.Wait(); p.Resolve(1); });
             var rejected = new Promise<int>(p => { gate.Wait(); p.Reject(Error.Create(5, "No")); });
-            ((IPromise) resolved).Then(() => throw new InvalidOperationException("then"));
-            ((IPromise<int>) resolvedOfT).Then(_ => throw new InvalidOperationException("then"));
-            ((IPromise<int>) rejected).Catch(_ => throw new InvalidOperationException("catch"));
+            ((IPromise) resolved).Then(() => throw new InvalidOperationException("then")).Finally(() => Interlocked.Increment(ref finallies));
+            ((IPromise<int>) resolvedOfT).Then(_ => throw new InvalidOperationException("then")).Finally(() => Interlocked.Increment(ref finallies));
+            ((IPromise<int>) rejected).Catch(_ => throw new InvalidOperationException("catch")).Finally(() => Interlocked.Increment(ref finallies));
             gate.Set();
             Assert.True(Settled(resolved).HasSucceeded);
             Assert.True(Settled(resolvedOfT).HasSucceeded);
             Assert.True(Settled(rejected).HasError);
+            Assert.Equal(3, finallies);
         }
 
         [Fact]

@@ -45,16 +45,16 @@ namespace SolneZo.Core.Async {
                 // is kept and rethrown.
                 CallThenAction(ref actionErrorType, ref exception, item);
 
-                // Throwing here skips the finally callbacks and Clear, so the callbacks stay
-                // stored.
-                if (exception != null)
+                // Throwing skips Clear, so the callbacks stay stored. With finally callbacks, the
+                // exception is rethrown after they ran.
+                if (exception != null && _finallyActions.Count == 0)
                     throw exception;
             }
             
             if (_catchActions.Count > 0 && !error.empty) {
                 CallCatchAction(ref actionErrorType, ref exception, error);
                 
-                if (exception != null)
+                if (exception != null && _finallyActions.Count == 0)
                     throw exception;
             }
 

@@ -47,16 +47,16 @@ namespace SolneZo.Core.Async {
                 // exception is kept, and it is rethrown after the loop.
                 CallThenAction(ref actionErrorType, ref exception);
 
-                // Throwing here skips the finally callbacks and Clear, so the stored callbacks
-                // stay in the lists.
-                if (exception != null)
+                // Throwing skips Clear, so the stored callbacks stay in the lists. With finally
+                // callbacks, the exception is rethrown after they ran.
+                if (exception != null && _finallyActions.Count == 0)
                     throw exception;
             }
             
             if (_catchActions.Count > 0 && !error.empty) {
                 CallCatchAction(ref actionErrorType, ref exception, error);
                 
-                if (exception != null)
+                if (exception != null && _finallyActions.Count == 0)
                     throw exception;
             }
 
