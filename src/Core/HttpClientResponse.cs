@@ -29,7 +29,7 @@ namespace SolneZo.Core
                     headers.Add(new HttpHeaderParameter()
                     {
                         Key = param.Name,
-                        Value = (string) param.Value
+                        Value = param.Value
                     });
                 }
             }
@@ -64,7 +64,7 @@ namespace SolneZo.Core
             get
             {
                 return StatusCode >= HttpStatusCode.OK &&
-                StatusCode <= (HttpStatusCode)226;
+                StatusCode <= HttpStatusCode.IMUsed;
             }
         }
 

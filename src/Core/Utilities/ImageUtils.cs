@@ -3,7 +3,6 @@ using System.IO;
 using Openlabs.Mgcxm.Assets;
 using Openlabs.Mgcxm.Internal;
 using SixLabors.ImageSharp;
-using SixLabors.ImageSharp.Formats;
 using SixLabors.ImageSharp.Formats.Jpeg;
 using SixLabors.ImageSharp.Formats.Png;
 using SixLabors.ImageSharp.Processing;
@@ -42,7 +41,7 @@ namespace SolneZo.Core.Utilities
 
                     // Only the "png" extension writes PNG; anything else, including "PNG", is
                     // encoded as JPEG.
-                    imageClone.Save(output, imageFile.Extension == "png" ? (IImageEncoder) (new PngEncoder()) : (IImageEncoder) (new JpegEncoder()));
+                    imageClone.Save(output, imageFile.Extension == "png" ? new PngEncoder() : new JpegEncoder());
                     return output.ToArray();
                 }
                 finally
@@ -67,7 +66,7 @@ namespace SolneZo.Core.Utilities
                     Logger.Warning($"Cropping image: ({image.Bounds().X}, {image.Bounds().Y}: {imageFile.Width}x{imageFile.Height}) --> ({x}, {y}: {width}x{height})");
                     using var imageClone = image.Clone(i => i
                             .Crop(new Rectangle(x, y, width, height)));
-                    imageClone.Save(output, imageFile.Extension == "png" ? (IImageEncoder) (new PngEncoder()) : (IImageEncoder) (new JpegEncoder()));
+                    imageClone.Save(output, imageFile.Extension == "png" ? new PngEncoder() : new JpegEncoder());
                     return output.ToArray();
                 }
                 finally
