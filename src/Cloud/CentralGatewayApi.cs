@@ -197,8 +197,8 @@ namespace SolneZo.Cloud
 					Task.Run(async () =>
 					{
 						Logger.Info($"Reconnecting to {Version} and resending message.");
-						var reconRetval = await ConnectAsync(_gameVersion, _appVersion);
-						if (!reconRetval)
+						var reconnected = await ConnectAsync(_gameVersion, _appVersion);
+						if (!reconnected)
 							Logger.Error($"Failed to reconnect. Attempt {(_messageResendRetryCount)+1} commencing.");
 						_messageResendRetryCount++;
 					});

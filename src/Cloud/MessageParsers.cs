@@ -8,24 +8,24 @@ namespace SolneZo.Cloud {
     /// CentralGatewayMessage.Get. Each property access returns a new delegate.
     /// </summary>
     public static class MessageParsers {
-        public static Func<string, string> StringParser => (arg0) => arg0;
+        public static Func<string, string> StringParser => (text) => text;
         /// <summary>
         /// char.Parse needs exactly one character; any other length throws FormatException.
         /// </summary>
-        public static Func<string, char> CharParser => (arg0) => char.Parse(arg0);
+        public static Func<string, char> CharParser => (text) => char.Parse(text);
         /// <summary>
         /// The numeric parsers throw FormatException on bad text and OverflowException when the
         /// value is out of range, e.g. "256" for byte.
         /// </summary>
-        public static Func<string, byte> ByteParser => (arg0) => byte.Parse(arg0);
-        public static Func<string, short> ShortParser => (arg0) => short.Parse(arg0);
-        public static Func<string, ushort> UShortParser => (arg0) => ushort.Parse(arg0);
-        public static Func<string, int> IntParser => (arg0) => int.Parse(arg0);
-        public static Func<string, uint> UIntParser => (arg0) => uint.Parse(arg0);
-        public static Func<string, long> LongParser => (arg0) => long.Parse(arg0);
-        public static Func<string, ulong> ULongParser => (arg0) => ulong.Parse(arg0);
-        public static Func<string, CentralPushNotification> PushNotificationParser => (arg0) => {
-            return JsonConvert.DeserializeObject<CentralPushNotification>(arg0);
+        public static Func<string, byte> ByteParser => (text) => byte.Parse(text);
+        public static Func<string, short> ShortParser => (text) => short.Parse(text);
+        public static Func<string, ushort> UShortParser => (text) => ushort.Parse(text);
+        public static Func<string, int> IntParser => (text) => int.Parse(text);
+        public static Func<string, uint> UIntParser => (text) => uint.Parse(text);
+        public static Func<string, long> LongParser => (text) => long.Parse(text);
+        public static Func<string, ulong> ULongParser => (text) => ulong.Parse(text);
+        public static Func<string, CentralPushNotification> PushNotificationParser => (text) => {
+            return JsonConvert.DeserializeObject<CentralPushNotification>(text);
         };
     }
 

@@ -30,13 +30,13 @@ namespace SolneZo.Core
             detail = "";
         }
 
-        private Error(int ec, string m, string d)
+        private Error(int errorCode, string message, string detail)
         {
             uuid = UUID.CreateUnique();
             empty = false;
-            errorCode = ec;
-            message = m;
-            detail = d;
+            this.errorCode = errorCode;
+            this.message = message;
+            this.detail = detail;
         }
 
         /// <summary>
