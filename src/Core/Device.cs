@@ -7,12 +7,12 @@ using SolneZo.Core.Utilities;
 namespace SolneZo.Core;
 
 public static class Device {
-    private const string NAME = "deviceMachineId.txt";
+    private const string ASSET_NAME = "deviceMachineId.txt";
     /// <summary>
     /// Relative to the current directory, not to the executable, so the ID file depends on where
     /// the process starts.
     /// </summary>
-    private const string FILE_NAME = "/assets/deviceMachineId.txt";
+    private const string FILE_PATH = "/assets/deviceMachineId.txt";
 
     private static FileAsset _deviceIdFileAsset;
     
@@ -22,18 +22,17 @@ public static class Device {
             File.Delete(Environment.CurrentDirectory + "/assets/machineId.txt");
 
         long machineId = 0;
-        if (File.Exists(Environment.CurrentDirectory + FILE_NAME)) {
+        if (File.Exists(Environment.CurrentDirectory + FILE_PATH)) {
             // Blocks on the async load; the asset is looked up by bare name, while the existence
             // check uses the full path.
-            _deviceIdFileAsset = AssetManager.Load<FileAsset>(NAME).Result;
+            _deviceIdFileAsset = AssetManager.Load<FileAsset>(ASSET_NAME).Result;
             var idData = _deviceIdFileAsset.ReadString();
             // A value that is not a number makes long.Parse throw here; this part is outside the
             // try.
             var id = string.IsNullOrEmpty(idData) ? 0 : long.Parse(idData);
             // A stored 0 counts as no ID, and a new one is made.
             if (id != 0) {
-                machineId = id;
-                return machineId;
+                return id;
             }
         }
 
@@ -43,22 +42,19 @@ public static class Device {
             // saved file. In C#, ^ binds looser than >>, so this is Sum ^ (10 >> r). The long
             // result can overflow and wrap.
             machineId = (StringUtils.GetSum(systemId) * (StringUtils.GetSum(systemId)^10 >> Random.Shared.Next(2,6)) + (StringUtils.GetSum(systemId.Substring(0, Random.Shared.Next(0, systemId.Length))) << 2)) * Random.Shared.Next(1, 25);
-            File.WriteAllText(Environment.CurrentDirectory + FILE_NAME, Math.Abs(machineId).ToString());
+            File.WriteAllText(Environment.CurrentDirectory + FILE_PATH, Math.Abs(machineId).ToString());
         } catch {
             // Fallback when hashing or writing fails; the range gives 9,000,000 to 899,999,999.
             var id = Random.Shared.Next(9000000, 900000000); // Cheap and quick feasible machine unique ID
             machineId = id;
-            File.WriteAllText(Environment.CurrentDirectory + FILE_NAME, id.ToString());
+            File.WriteAllText(Environment.CurrentDirectory + FILE_PATH, id.ToString());
         }
         // The abs value is both saved and returned, so later calls read the same id.
         return Math.Abs(machineId);
     }
 
     public static string GetSystemId() {
-        string biosSerialNumber = GetBiosSerialNumber();
-        string hashedBio = ComputeHash(biosSerialNumber);
-
-        return hashedBio;
+        return ComputeHash(GetBiosSerialNumber());
     }
 
     private static string GetBiosSerialNumber() {

@@ -12,10 +12,9 @@ namespace SolneZo.Core.Utilities
         public static TAttribute GetCustomAttribute<TAttribute>(Type enumType, string valueName)
             where TAttribute : Attribute
         {
-            var memberInfo = enumType.GetMember(valueName);
-            var obj = memberInfo.FirstOrDefault();
-            // An unknown member name leaves obj null, and falls through to the error below.
-            var attributeValue = obj?.GetCustomAttribute<TAttribute>();
+            var member = enumType.GetMember(valueName).FirstOrDefault();
+            // An unknown member name leaves member null, and falls through to the error below.
+            var attributeValue = member?.GetCustomAttribute<TAttribute>();
             if (attributeValue != null) return attributeValue;
             // CreateThrow always throws here, so the return below is never reached.
             Error.CreateThrow(18, $"Cannot find attribute of '{typeof(TAttribute).Name}' on '{enumType.Name}.{valueName}'.");

@@ -81,9 +81,9 @@ namespace SolneZo.Core.Utilities
         {
             // Builds paths under the working directory's assets/images, so it relies on the file
             // already existing there.
-            string SavedImagePath = $"{Environment.CurrentDirectory}/assets/images/" + imageFile.FileName;
-            string CropedImagePath = $"{Environment.CurrentDirectory}/assets/images/temp_{width}x{height}_" + imageFile.FileName;
-            using System.Drawing.Image imgPhoto = System.Drawing.Image.FromFile(SavedImagePath);
+            string savedImagePath = $"{Environment.CurrentDirectory}/assets/images/" + imageFile.FileName;
+            string croppedImagePath = $"{Environment.CurrentDirectory}/assets/images/temp_{width}x{height}_" + imageFile.FileName;
+            using System.Drawing.Image imgPhoto = System.Drawing.Image.FromFile(savedImagePath);
             using var bmPhoto = new System.Drawing.Bitmap(width, height);
             using System.Drawing.Graphics grPhoto = System.Drawing.Graphics.FromImage(bmPhoto);
             // Draws the photo at full size, shifted horizontally. For a width of 1000 the offset
@@ -94,11 +94,11 @@ namespace SolneZo.Core.Utilities
                     new System.Drawing.Size(imgPhoto.Width, imgPhoto.Height))
                 //x,y,photoWidth,photoHeight
             );
-            bmPhoto.Save(CropedImagePath, System.Drawing.Imaging.ImageFormat.Png);
-            byte[] imageBytes = File.ReadAllBytes(CropedImagePath);
+            bmPhoto.Save(croppedImagePath, System.Drawing.Imaging.ImageFormat.Png);
+            byte[] imageBytes = File.ReadAllBytes(croppedImagePath);
             // The temporary PNG exists only to get the encoded bytes, and it is deleted right
             // after they are read.
-            File.Delete(CropedImagePath);
+            File.Delete(croppedImagePath);
             return imageBytes;
         }
 
@@ -133,8 +133,7 @@ namespace SolneZo.Core.Utilities
         /// </summary>
         public static byte[] ResizeImageArrayToBytes(byte[,] input)
         {
-            int everythingCount = input.Length;
-            var result = new byte[everythingCount];
+            var result = new byte[input.Length];
             int position = 0;
             for (int y = 0; y <= input.GetUpperBound(1); y++)
             {
